@@ -35,11 +35,13 @@ namespace TorbeTra.HelpViewerClient
 			{
 				// A missing key yields null, and the resulting exception is swallowed so the
 				// folder search still runs.
-				Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\TorbeTra Software\\Help Viewer\\Global", false);
-				string path = (string)key.GetValue("Path");
-				if (path != null && System.IO.File.Exists(path))
+				using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\TorbeTra Software\\Help Viewer\\Global", false))
 				{
-					mHelpViewerPath = path;
+					string path = (string)key.GetValue("Path");
+					if (path != null && System.IO.File.Exists(path))
+					{
+						mHelpViewerPath = path;
+					}
 				}
 			}
 			catch (System.Exception)
