@@ -90,7 +90,7 @@ namespace TorbeTra.HelpViewerClient
 			Do("search", searchString, "cshid", cshid);
 		}
 
-		private void Do(string arguments)
+		private void StartViewer(string arguments)
 		{
 			System.Diagnostics.ProcessStartInfo info = new System.Diagnostics.ProcessStartInfo();
 			info.FileName = mHelpViewerPath;
@@ -121,7 +121,7 @@ namespace TorbeTra.HelpViewerClient
 				if (i % 2 == 0) { sb.Append(string.Format("-{0} ", arguments[i])); }
 				else { sb.Append(string.Format("\"{0}\" ", EscapeQuoted(arguments[i]))); }
 			}
-			Do(sb.ToString());
+			StartViewer(sb.ToString());
 		}
 
 		private static string EscapeQuoted(string value)
